@@ -1,0 +1,84 @@
+using System.Collections;
+using UnityEngine;
+
+public class GoogleLogin : AdapterLogin
+{
+	private bool preReady;
+
+	private void GetRegistration()
+	{
+		info.providerID = providerID;
+		if (preReady)
+		{
+			LoadInfo();
+			return;
+		}
+		GooglePlayConnection.ActionConnectionResultReceived -= Connect;
+		GooglePlayConnection.ActionConnectionResultReceived += Connect;
+		SA_Singleton<GooglePlayConnection>.Instance.Connect();
+	}
+
+	private void GetLogin()
+	{
+		GetRegistration();
+	}
+
+	private void OnDestroy()
+	{
+		GooglePlayConnection.ActionConnectionResultReceived -= Connect;
+	}
+
+	public void Connect(GooglePlayConnectionResult result)
+	{
+		GooglePlayConnection.ActionConnectionResultReceived -= Connect;
+		if (result.code == GooglePlayConnectionCodes.SUCCESS)
+		{
+			LoadInfo();
+		}
+		else
+		{
+			OnError();
+		}
+	}
+
+	private void LoadInfo()
+	{
+		GooglePlayerTemplate player = SA_Singleton<GooglePlayManager>.Instance.player;
+		if (player != null)
+		{
+			preReady = true;
+			info.login = "gID_" + player.playerId;
+			info.namePlayer = player.name;
+			info.password = Tools.CalculateMD5Hash(info.login + "PASSWORD_SALT_PLACEHOLDER");
+			if (Type == eType.Registation)
+			{
+				StartCoroutine(LoadPhoto(player.hiResImageUrl));
+			}
+			if (Type == eType.Login)
+			{
+				OnLogin(info);
+			}
+		}
+	}
+
+	public IEnumerator LoadPhoto(string url)
+	{
+		WWW www = new WWW(url);
+		yield return www;
+		isReady = true;
+		if (www.isDone)
+		{
+			info.photo = new byte[0];
+			if (www.texture.EncodeToPNG().Length > 2)
+			{
+				info.photo = Tools.TextureToSquare(www.texture.EncodeToPNG(), 128).EncodeToPNG();
+			}
+			OnRegistered(info);
+		}
+		else
+		{
+			info.photo = new byte[0];
+			OnRegistered(info);
+		}
+	}
+}
