@@ -70,7 +70,7 @@ public class Lobby : MonoBehaviour {
 
     void ChangeRoomStatus(RoomStatus status)
     {
-        if (status == RoomStatus.none)
+        if (status == RoomStatus.None)
             roomStatusText.text = "...";
         if (status == RoomStatus.FindGame)
             roomStatusText.text = Loc.Get("Поиск игрока");

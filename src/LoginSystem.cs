@@ -123,10 +123,10 @@ public class LoginSystem : MonoBehaviour
 			string utfString = sfs.GetUtfString("Password");
 			string utfString2 = sfs.GetUtfString("Login");
 			string utfString3 = sfs.GetUtfString("Name");
-			Prefs.SetString("Password", utfString, save: true);
-			Prefs.SetString("Login", utfString2, save: true);
-			Prefs.SetString("Name", utfString3, save: true);
-			Prefs.SetString("ProviderID", providerID, save: true);
+			Prefs.SetString("Password", utfString, isLocal: true);
+			Prefs.SetString("Login", utfString2, isLocal: true);
+			Prefs.SetString("Name", utfString3, isLocal: true);
+			Prefs.SetString("ProviderID", providerID, isLocal: true);
 			Users.User1.SetInfo(utfString3, Stats.level, utfString2);
 			SetMessage(Loc.Get("Авторизация пройдена: ") + utfString3, error: false);
 			Fox.Instance.OnGetPref += OnGetPref;
@@ -134,7 +134,7 @@ public class LoginSystem : MonoBehaviour
 		}
 		else
 		{
-			Prefs.SetString("ProviderID", string.Empty, save: true);
+			Prefs.SetString("ProviderID", string.Empty, isLocal: true);
 			mobileProviders.SetActive(true);
 			refresh.SetActive(false);
 			SetMessage(Loc.Get("Ошибка авторизации"), error: true);

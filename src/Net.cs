@@ -116,7 +116,7 @@ public class Net : MonoBehaviour
 	{
 		if (!Session.isEndGame)
 		{
-			Game.Instance.SetWin(isWin: true);
+			Game.Instance.SetWin(userLeave: true);
 		}
 	}
 

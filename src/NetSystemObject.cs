@@ -122,9 +122,9 @@ public class NetSystemObject:MonoBehaviour {
 
             string teamName = pack.GetUtfString("TeamName");
             int aim = pack.GetInt("TeamAim");
-            int time = pack.GetInt("TeamTime");
+            int teamTime = pack.GetInt("TeamTime");
             int force = pack.GetInt("TeamForce");
-            Users.User2.Team = new Team(teamName, aim, time, force);
+            Users.User2.Team = new Team(teamName, aim, teamTime, force);
 
             int position = pack.GetInt("Positions");
                 foreach (Player pl in Game.Instance.players) {

@@ -123,7 +123,7 @@ public class Player : MonoBehaviour {
 
         // Input is taken only when nothing is moving or being kicked, no goal is pending, the game
         // is not in Simple mode and this piece is not fouled.
-        if (!Config.isKicked && !Config.isMotion && Session.InstanceType != Session.eInstance.Simple && !Game.Instance.isGoal && isFoul == 0)
+        if (!Config.isKicked && !Config.isMotion && Session.InstanceType != Session.eType.none && !Game.Instance.isGoal && isFoul == 0)
         {
             if (Session.CurrentPlayer == type && Session.GetTryTouch())
             {
@@ -316,7 +316,7 @@ public class Player : MonoBehaviour {
             isRevertShot = false;
         }
 
-        if (Session.InstanceType == Session.eInstance.Simple)
+        if (Session.InstanceType == Session.eType.none)
         {
             pricel.SetActive(false);
             activeCircle.SetActive(false);
