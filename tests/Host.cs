@@ -10,10 +10,10 @@ using UnityEngine;
 public static class Host
 {
     /// <summary>A fresh engine and empty settings, with the language and the match state cleared.</summary>
-    public static GameObject NewScene()
+    public static GameObject NewScene(bool keepSettings = false)
     {
         Engine.Reset();
-        PlayerPrefs.DeleteAll();
+        if (!keepSettings) PlayerPrefs.DeleteAll();
         var language = Loc.DefaultLanguage;
         Loc.DefaultLanguage = SystemLanguage.Russian;
         Config.isKicked = Config.isMotion = Config.isResetFouls = false;
@@ -62,5 +62,24 @@ public static class Host
             System.Threading.Thread.Sleep(2);
         }
         return true;
+    }
+}
+
+/// <summary>One server stand-in for the whole run, on a free port of 127.0.0.1.</summary>
+public static class TestServer
+{
+    static GameServer server;
+
+    public static int Port
+    {
+        get
+        {
+            if (server == null)
+            {
+                server = new GameServer(0);
+                server.Start();
+            }
+            return server.Port;
+        }
     }
 }
