@@ -19,9 +19,10 @@ public class GameScene
     public List<Player> pieces1 = new List<Player>(), pieces2 = new List<Player>();
     public Collider2D border;
 
-    public GameScene(Session.eType type, int goals = 3, int bid = 100, int energy = 1, int layer = 0)
+    public GameScene(Session.eType type, int goals = 3, int bid = 100, int energy = 1, int layer = 0, bool fresh = true)
     {
-        root = Host.NewScene(keepSettings: true);
+        root = fresh ? Host.NewScene(keepSettings: true) : Host.SceneRoot();
+        global::Net.actionData.Clear();
         typeof(Config).GetField("layerMouse", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<int>());
         Session.ConfigSession(type, bid, goals, layer, energy);
         Users.User2 = new Users.User("Player 2");

@@ -17,6 +17,12 @@ public static class Host
         var language = Loc.DefaultLanguage;
         Loc.DefaultLanguage = SystemLanguage.Russian;
         Config.isKicked = Config.isMotion = Config.isResetFouls = false;
+        return SceneRoot();
+    }
+
+    /// <summary>An inactive root for the next scene's objects, with its camera.</summary>
+    public static GameObject SceneRoot()
+    {
         var scene = new GameObject("Scene");
         scene.SetActive(false);
         var camera = Add<Camera>(scene, "Main Camera");
