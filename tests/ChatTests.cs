@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -36,11 +35,7 @@ public class ChatTests
     [Fact]
     public void TypedTextGoesToEveryoneAndComesBackAsALine()
     {
-        Host.NewScene();
-        var login = LoginScreen.Build(TestServer.Port);
-        Assert.True(Host.StepUntil(() => login.mobileProviders.activeSelf));
-        Host.Click(login.adapters[0].transform.position);
-        Assert.True(Host.StepUntil(() => SceneManager.loadedScene == "Menu"));
+        Host.SignInAsGuest();
 
         var window = Window("general");
         window.inputMessageText.text = "   ";

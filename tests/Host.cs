@@ -57,6 +57,16 @@ public static class Host
         Engine.Step();
     }
 
+    /// <summary>Signs in as a new guest on the login screen, against the server stand-in, and goes on to the menu.</summary>
+    public static void SignInAsGuest()
+    {
+        NewScene();
+        var login = LoginScreen.Build(TestServer.Port);
+        Xunit.Assert.True(StepUntil(() => login.mobileProviders.activeSelf));
+        Click(login.adapters[0].transform.position);
+        Xunit.Assert.True(StepUntil(() => UnityEngine.SceneManagement.SceneManager.loadedScene == "Menu"));
+    }
+
     /// <summary>Steps until the condition holds or the seconds of real time pass.</summary>
     public static bool StepUntil(Func<bool> condition, float seconds = 5)
     {

@@ -364,11 +364,7 @@ public class MenuTests
     [Fact]
     public void OnlineOpenGameShowsPlayersOfItsLayer()
     {
-        Host.NewScene();
-        var login = LoginScreen.Build(TestServer.Port);
-        Assert.True(Host.StepUntil(() => login.mobileProviders.activeSelf));
-        Host.Click(login.adapters[0].transform.position);
-        Assert.True(Host.StepUntil(() => SceneManager.loadedScene == "Menu"));
+        Host.SignInAsGuest();
 
         var scene = new GameObject("Menu");
         scene.SetActive(false);

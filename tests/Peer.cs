@@ -11,7 +11,6 @@ using Sfs2X.Entities.Data;
 using Sfs2X.Requests;
 using Sfs2X.Util;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The opponent of an online match: a second client of the server stand-in that signs in, finds the
@@ -122,11 +121,7 @@ public class Peer : IDisposable
     /// answers the handshake with its number and the game starts.</summary>
     public static (GameScene, Peer) Match(bool answer = true, int peerNumber = -20000, int goals = 3)
     {
-        Host.NewScene();
-        var login = LoginScreen.Build(TestServer.Port);
-        Live(() => login.mobileProviders.activeSelf);
-        Host.Click(login.adapters[0].transform.position);
-        Live(() => SceneManager.loadedScene == "Menu");
+        Host.SignInAsGuest();
         PlayerPrefs.SetInt("coins", 1000);
         PlayerPrefs.SetInt("energy", 5);
         var scene = new GameScene(Session.eType.blitz, goals, 100, 1, ++layer, fresh: false).Start();
