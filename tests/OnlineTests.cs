@@ -164,6 +164,23 @@ public class OnlineTests
     }
 
     [Fact]
+    public void LeavingLosesAndThePeerSeesTheExit()
+    {
+        var (scene, peer) = Peer.Match();
+        using (peer)
+        {
+            var leave = Host.Add<LeaveGame>(scene.root, "Leave", typeof(Button), typeof(BoxCollider2D));
+            leave.transform.localPosition = new Vector3(-8, 4, 0);
+            Engine.Step();
+            Host.Click(leave.transform.position);
+            Assert.Equal("Вы проиграли! :(", scene.end.winText.text);
+            Assert.Equal(900, Stats.coins);
+            Peer.Live(() => peer.roomLeft, 3);
+            Assert.Empty(Fox.Instance.smartFox.JoinedRooms);
+        }
+    }
+
+    [Fact]
     public void RematchStartsWhenBothAsk()
     {
         var (scene, peer) = Peer.Match(goals: 1);
