@@ -60,6 +60,13 @@ public class MatchTests
         Assert.Equal(0, piece.rig.velocity.y, 3);
         Assert.True(Config.isKicked);
 
+        // Hitting another piece flashes at the contact and plays the hit.
+        piece.SendMessage("OnCollisionEnter2D", new Collision2D(scene.pieces1[4].GetComponent<Collider2D>(), new Vector2(-1, 0.5f)));
+        Assert.Equal(new Vector3(-1, 0.5f, 0), Flare.Instance.transform.position);
+        Assert.Contains("play", Flare.Instance.anim.triggers);
+        Engine.Step();
+        Assert.Contains(Sound.Instance.playSounds, p => p.nameSound == "Player" && p.aus.volume > 0.5f);
+
         // A stronger team adds its force.
         scene = Match();
         Users.User1.Team = new Team("Star Blue", 1, 1, 3);
