@@ -121,8 +121,8 @@ public class Player : MonoBehaviour {
             flare.SetActive(false);
         }
 
-        // Input is taken only when nothing is moving or being kicked, no goal is pending, the game
-        // is not in Simple mode and this piece is not fouled.
+        // Input is taken only when nothing is moving or being kicked, no goal is pending, a mode is
+        // set and this piece is not fouled.
         if (!Config.isKicked && !Config.isMotion && Session.InstanceType != Session.eType.none && !Game.Instance.isGoal && isFoul == 0)
         {
             if (Session.CurrentPlayer == type && Session.GetTryTouch())

@@ -27,8 +27,6 @@ namespace Sfs2X
 
         public SmartFox() { RoomManager = new RoomManager(this); }
 
-        public bool IsConnected => client != null && client.Connected;
-
         public void AddEventListener(string eventType, EventListenerDelegate listener)
         {
             listeners.TryGetValue(eventType, out var current);

@@ -33,8 +33,6 @@ namespace Sfs2X.Entities.Data
     {
         readonly Dictionary<string, object> data = new Dictionary<string, object>();
 
-        public static SFSObject NewInstance() => new SFSObject();
-
         public void PutUtfString(string key, string value) => data[key] = value;
         public void PutInt(string key, int value) => data[key] = value;
         public void PutFloat(string key, float value) => data[key] = value;

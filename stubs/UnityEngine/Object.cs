@@ -91,7 +91,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T[] GetComponentsInChildren<T>() => transform.Subtree().SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 
@@ -163,8 +162,6 @@ namespace UnityEngine
 
         public Transform parent { get => parent_; set => SetParent(value); }
         public Transform root => parent_ == null ? this : parent_.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int i) => children[i];
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -184,7 +181,6 @@ namespace UnityEngine
             set => localPosition = parent_ == null ? value : value - parent_.position;
         }
         public Quaternion rotation { get => localRotation; set => localRotation = value; }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
 
         internal void Reparent(Transform p)
         {
