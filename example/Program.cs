@@ -44,24 +44,27 @@ public static class Program
 }
 
 /// <summary>
-/// The login scene's objects, as the scene holds them: the camera, Fox pointed at the server on this
-/// machine, LoginSystem with its message line, and the guest, Facebook and Google providers.
+/// The login scene's objects, as the scene holds them: the camera, Fox (a root object, kept across
+/// loads) pointed at the server on this machine, LoginSystem with its message line, and the guest,
+/// Facebook and Google providers. Their buttons sit under Providers, which stays hidden until nobody
+/// is signed in; one more adapter of each provider sits under the active Adapters object, for
+/// LoginSystem to sign in the saved account while Providers is hidden.
 /// </summary>
 public static class LoginScreen
 {
     public static LoginSystem Build(int port)
     {
+        var fox = new GameObject("Fox").AddComponent<Fox>();
+        fox.isLocalTest = true;
+        fox.localServer = "127.0.0.1";
+        fox.port = port;
+        fox.zone = "TableFootball";
+
         var scene = new GameObject("Login");
         scene.SetActive(false);
         var camera = Child(scene, "Main Camera").AddComponent<Camera>();
         camera.tag = "MainCamera";
         camera.transform.localPosition = new Vector3(0, 0, -10);
-
-        var fox = Child(scene, "Fox").AddComponent<Fox>();
-        fox.isLocalTest = true;
-        fox.localServer = "127.0.0.1";
-        fox.port = port;
-        fox.zone = "TableFootball";
 
         var login = Child(scene, "LoginSystem").AddComponent<LoginSystem>();
         login.messageLine = Child(scene, "MessageLine");
@@ -70,12 +73,17 @@ public static class LoginScreen
         login.infoObj = Child(login.messageLine, "Info");
         login.refresh = Child(scene, "Refresh");
         login.mobileProviders = Child(scene, "Providers");
+        var saved = Child(scene, "Adapters");
         login.adapters = new AdapterLogin[]
         {
             Provider<GuestLogin>(login.mobileProviders, "Guest", 0),
             Provider<FacebookLogin>(login.mobileProviders, "Facebook", 2),
             Provider<GoogleLogin>(login.mobileProviders, "Google", 4),
+            Child(saved, "Guest").AddComponent<GuestLogin>(),
+            Child(saved, "Facebook").AddComponent<FacebookLogin>(),
+            Child(saved, "Google").AddComponent<GoogleLogin>(),
         };
+        for (int i = 3; i < 6; i++) login.adapters[i].providerID = login.adapters[i].name;
         login.scene = "Menu";
         // Hidden until LoginSystem shows them.
         login.messageLine.SetActive(false);

@@ -53,6 +53,7 @@ public class ChatTests
         Assert.Matches("^[0-9]{2}:[0-9]{2}$", line.time.text);
         Assert.Null(line.playerPhoto.sprite);
         Assert.Contains("in", line.GetComponent<Animator>().triggers);
+        Assert.Empty(window.messageInstance.GetComponent<Animator>().triggers);
         Assert.Equal(0, window.scroll.verticalNormalizedPosition);
 
         // The sender's photo, when there is one, is copied into the line.

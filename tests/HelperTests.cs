@@ -54,7 +54,7 @@ public class HelperTests
         Assert.Equal(324, low.GetComponent<SpriteRenderer>().sortingOrder);
         Assert.Equal(1080 - 324, flipped.GetComponent<SpriteRenderer>().sortingOrder);
 
-        frozen.transform.rotation = Quaternion.Euler(0, 0, 90);
+        scene.transform.rotation = Quaternion.Euler(0, 0, 90);
         Engine.Step();
         Assert.Equal(30, frozen.transform.rotation.eulerAngles.z, 3);
     }
@@ -71,7 +71,7 @@ public class HelperTests
         scene.SetActive(true);
 
         scratch.SetLine(new Vector2(-2.5f, 0), new Vector2(2.5f, 0));
-        for (int x = 25; x <= 75; x++) Assert.Equal(50, scratch.tex.GetPixel(x, 25).a);
+        for (int x = 25; x <= 75; x++) Assert.Equal(1, scratch.tex.GetPixel(x, 25).a);
         Assert.Equal(0, scratch.tex.GetPixel(24, 25).a);
         Assert.Equal(0, scratch.tex.GetPixel(76, 25).a);
         Assert.Equal(0, field.GetPixel(50, 25).a);
@@ -82,7 +82,7 @@ public class HelperTests
         Assert.Equal(0, scratch.tex.GetPixel(51, 15).a);
 
         scratch.SetPixel(new Vector2(-2, -1));
-        foreach (var (x, y) in new[] { (30, 35), (31, 35), (30, 36), (31, 36) }) Assert.Equal(255, scratch.tex.GetPixel(x, y).r);
+        foreach (var (x, y) in new[] { (30, 35), (31, 35), (30, 36), (31, 36) }) Assert.Equal(1, scratch.tex.GetPixel(x, y).r);
         Assert.Equal(0, scratch.tex.GetPixel(32, 35).a);
     }
 

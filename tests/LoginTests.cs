@@ -73,6 +73,7 @@ public class LoginTests
         var shown = Run(login, () => SceneManager.loadedScene != null);
         Assert.Contains("Authorization: Guest", shown);
         Assert.False(login.mobileProviders.activeSelf);
+        Assert.False(login.adapters[0].isReady);
         Assert.Equal(name, PlayerPrefs.GetString("Name"));
     }
 
@@ -145,8 +146,7 @@ public class LoginTests
         PlayerPrefs.SetString("ProviderID", "Facebook");
         SA_Singleton<SPFacebook>.Instance.IsLoggedIn = true;
 
-        var scene = new GameObject("Menu");
-        scene.SetActive(false);
+        var scene = Host.SceneRoot();
         var logout = Host.Add<Logout>(scene, "Logout", typeof(Button), typeof(BoxCollider2D));
         logout.namePlayer = logout.gameObject.AddComponent<TextMesh>();
         logout.providersLogout = new Component[]

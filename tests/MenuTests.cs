@@ -365,6 +365,8 @@ public class MenuTests
     public void OnlineOpenGameShowsPlayersOfItsLayer()
     {
         Host.SignInAsGuest();
+        using var waiting = new Peer(77);
+        Assert.True(Host.StepUntil(() => waiting.sfs.JoinedRooms.Count > 0));
 
         var scene = new GameObject("Menu");
         scene.SetActive(false);
@@ -374,7 +376,7 @@ public class MenuTests
         Engine.Step();
         Assert.Equal("Играют: -", open.onlineText.text);
         Assert.True(Host.StepUntil(() => open.onlineText.text != "Играют: -"));
-        Assert.Equal("Играют: 0", open.onlineText.text);
+        Assert.Equal("Играют: 1", open.onlineText.text);
     }
 
     [Fact]

@@ -177,7 +177,7 @@ public class GameServer
             case "GetUsersCountOnlineLayer":
                 int layer = p.GetInt("Layer");
                 answer.PutInt("Layer", layer);
-                answer.PutInt("Count", clients.Count(c => c.SearchLayer == layer));
+                answer.PutInt("Count", clients.Count(c => c.SearchLayer == layer || c.Room?.Layer == layer));
                 break;
             case "Chat":
                 foreach (var c in clients.Where(c => c.Account != null)) Send(c, "Chat", p);

@@ -69,6 +69,8 @@ namespace UnityEngine
                 return new Vector3(0, 0, deg < 0 ? deg + 360 : deg);
             }
         }
+        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(0, 0, a.w * b.z + a.z * b.w, a.w * b.w - a.z * b.z);
+        public static Quaternion Inverse(Quaternion q) => new Quaternion(0, 0, -q.z, q.w);
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);

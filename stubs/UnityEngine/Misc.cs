@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -31,18 +32,46 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && !nowPressed && wasPressed;
     }
 
-    /// <summary>Kept in memory for the run.</summary>
+    /// <summary>Kept in one file beside the build, as the engine keeps them on the device: read at first
+    /// use and written on each change.</summary>
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly string file = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.json");
+        static Dictionary<string, object> values_;
 
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static void SetString(string key, string value) => values[key] = value;
+        // Each value is kept with its kind: i (int), f (float) or s (string).
+        static Dictionary<string, object> values => values_ ??= !File.Exists(file) ? new Dictionary<string, object>() :
+            JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)).ToDictionary(p => p.Key, p => p.Value[0] switch
+            {
+                'i' => int.Parse(p.Value[1..], CultureInfo.InvariantCulture),
+                'f' => float.Parse(p.Value[1..], CultureInfo.InvariantCulture),
+                _ => (object)p.Value[1..],
+            });
+
+        static void Set(string key, object value)
+        {
+            values[key] = value;
+            Save();
+        }
+
+        static void Save() => File.WriteAllText(file, JsonSerializer.Serialize(values.ToDictionary(p => p.Key, p => p.Value switch
+        {
+            int i => "i" + i.ToString(CultureInfo.InvariantCulture),
+            float f => "f" + f.ToString("R", CultureInfo.InvariantCulture),
+            _ => "s" + p.Value,
+        })));
+
+        public static void SetInt(string key, int value) => Set(key, value);
+        public static void SetFloat(string key, float value) => Set(key, value);
+        public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static void DeleteAll() => values.Clear();
+        public static void DeleteAll()
+        {
+            values.Clear();
+            Save();
+        }
     }
 
     public class TextAsset : Object

@@ -32,7 +32,8 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object obj)
         {
             var go = obj as GameObject ?? (obj as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.keep = true;
+            // Only a root object is kept, with its children.
+            if (go != null && go.transform.parent == null) go.keep = true;
         }
         public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original);
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.Find<T>().ToArray();
@@ -57,7 +58,7 @@ namespace UnityEngine
             foreach (var t in types) AddComponent(t);
         }
 
-        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => activeSelf && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -94,9 +95,11 @@ namespace UnityEngine
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T[] GetComponentsInChildren<T>() => transform.Subtree().SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 
-        /// <summary>Calls the method of that name on every component, private and inherited ones too.</summary>
+        /// <summary>Calls the method of that name on every component, private and inherited ones too; an
+        /// inactive object gets no message.</summary>
         public void SendMessage(string methodName, object value = null)
         {
+            if (!activeInHierarchy) return;
             foreach (var c in components.ToArray())
                 if (!c.destroyed) Engine.Call(c, methodName, value);
         }
@@ -174,13 +177,17 @@ namespace UnityEngine
             if (gameObject.activeInHierarchy) Engine.Wake(gameObject);
         }
 
-        // Parents only offset their children: rotation and scale stay local.
+        // Parents offset their children's position and turn their rotation; scale stays local.
         public Vector3 position
         {
             get => parent_ == null ? localPosition : parent_.position + localPosition;
             set => localPosition = parent_ == null ? value : value - parent_.position;
         }
-        public Quaternion rotation { get => localRotation; set => localRotation = value; }
+        public Quaternion rotation
+        {
+            get => parent_ == null ? localRotation : parent_.rotation * localRotation;
+            set => localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value;
+        }
 
         internal void Reparent(Transform p)
         {

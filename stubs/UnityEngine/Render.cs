@@ -55,7 +55,11 @@ namespace UnityEngine
 
         // Past the edges the texture repeats, Unity's default wrap mode.
         int Index(int x, int y) => ((y % height + height) % height) * width + (x % width + width) % width;
-        public void SetPixel(int x, int y, Color color) { if (pixels.Length > 0) pixels[Index(x, y)] = color; }
+        // A 32-bit texture keeps each channel within 0..1.
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (pixels.Length > 0) pixels[Index(x, y)] = new Color(Mathf.Clamp01(color.r), Mathf.Clamp01(color.g), Mathf.Clamp01(color.b), Mathf.Clamp01(color.a));
+        }
         public Color GetPixel(int x, int y) => pixels[Index(x, y)];
         public void Apply() { }
 
