@@ -134,9 +134,17 @@ public class BluePrint : MonoBehaviour
 				p++;
 			}
 
-			// Each save appends a whole <Positions> block, so the file holds several root elements
-			// after the second save.
-			File.AppendAllText("Assets/Resources/positions.xml", "<Positions>\n" + posStr + "</Positions>");
+			// This piece's entries take the place of its old ones; the other pieces' entries stay.
+			XmlDocument xml = new XmlDocument();
+			xml.XmlResolver = null;
+			xml.Load("Assets/Resources/positions.xml");
+			XmlNodeList old = xml.SelectNodes("/Positions/pos[@id='" + id + "']");
+			for (int i = old.Count - 1; i >= 0; i--)
+			{
+				old[i].ParentNode.RemoveChild(old[i]);
+			}
+			xml.DocumentElement.InnerXml += posStr;
+			xml.Save("Assets/Resources/positions.xml");
 		}
 	}
 }

@@ -144,14 +144,14 @@ public class EndLevel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each side's request counts once; the rematch starts on the second. A request from player 2
-	/// alone shows a waiting message.
+	/// Each side's request counts once; online the rematch starts on the second, in the other modes
+	/// on the first. A request from player 2 alone shows a waiting message.
 	/// </summary>
 	public void Revanch(bool isPlayer2 = false)
 	{
 		RevanchCount++;
 
-		if (RevanchCount >= 2)
+		if (RevanchCount >= 2 || !Session.IsOnlineMode())
 		{
 			revanch.button.isDisable = false;
 			revanch.isPushed = false;

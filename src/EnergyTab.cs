@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Linq;
 
 /// <summary>
 /// Shows energy and the countdown to the next point; energy regenerates through one timer per
@@ -35,15 +36,14 @@ public class EnergyTab : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Shows the countdown of the lowest-numbered live timer; times under an hour show as mm:ss,
+    /// Shows the countdown of the timer that ends first; times under an hour show as mm:ss,
     /// longer as hh:mm:ss.
     /// </summary>
     void Check()
     {
-        for(int i = 0; i < Stats.maxEnergy; i++)
+        var timers = Enumerable.Range(0, Stats.maxEnergy).Select(i => Timer.Instance.GetTimer(nameTimer + "_" + i));
+        foreach (var timer in timers.Where(t => t != null).OrderBy(t => t.end))
         {
-            var timer = Timer.Instance.GetTimer(nameTimer + "_" + i);
-
             if (timer != null)
             {
                 var seconds = (int)timer.GetSeconds();

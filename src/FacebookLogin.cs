@@ -58,6 +58,8 @@ public class FacebookLogin : AdapterLogin
 	{
 		if (!SA_Singleton<SPFacebook>.Instance.IsLoggedIn)
 		{
+			SPFacebook.OnAuthCompleteAction -= Login;
+			SPFacebook.OnAuthCompleteAction += Login;
 			SA_Singleton<SPFacebook>.Instance.Login();
 			return;
 		}
@@ -70,6 +72,8 @@ public class FacebookLogin : AdapterLogin
 	{
 		if (result.IsSucceeded)
 		{
+			SPFacebook.OnUserDataRequestCompleteAction -= SPFacebook_OnUserDataRequestCompleteAction;
+			SPFacebook.OnUserDataRequestCompleteAction += SPFacebook_OnUserDataRequestCompleteAction;
 			SA_Singleton<SPFacebook>.Instance.LoadUserData();
 		}
 		else

@@ -667,7 +667,7 @@ public class Game : MonoBehaviour
 		Stats.AddExp(5);
 		Stats.energy -= Session.bidEnergy;
 		Stats.coins -= Session.bidCoins;
-		EndLevel.Instance.Show(EndLevel.eType.Lose, false);
+		EndLevel.Instance.Show(EndLevel.eType.Lose, userLeave);
 	}
 
 }

@@ -13,8 +13,8 @@ public class Revanch : MonoBehaviour
 			dataO.PutUtfString("CMD", "Revanch");
 			Net.AddSystemData(dataO);
 
-			EndLevel.Instance.Revanch();
 			isPushed = true;
+			EndLevel.Instance.Revanch();
 		}
 	}
 

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -115,6 +117,7 @@ public class HelperTests
     {
         var folder = Directory.CreateTempSubdirectory().FullName;
         Directory.CreateDirectory(Path.Combine(folder, "Assets", "Resources"));
+        File.WriteAllText(Path.Combine(folder, "Assets", "Resources", "positions.xml"), "<Positions><pos id=\"3\" pos=\"0\" x=\"1\" y=\"1\"/><pos id=\"7\" pos=\"1\" x=\"9\" y=\"9\"/></Positions>");
         var working = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(folder);
         try
@@ -136,8 +139,8 @@ public class HelperTests
             Engine.Step();
             piece.save = true;
             Engine.Step();
-            var block = "<Positions>\n<pos id=\"7\" pos=\"0\" x=\"0\" y=\"0\"/>\n<pos id=\"7\" pos=\"1\" x=\"-1.5\" y=\"2\"/>\n</Positions>";
-            Assert.Equal(block + block, File.ReadAllText("Assets/Resources/positions.xml"));
+            var saved = XDocument.Load("Assets/Resources/positions.xml").Root.Elements().Select(e => string.Join(" ", e.Attributes().Select(a => a.Value)));
+            Assert.Equal(new[] { "3 0 1 1", "7 0 0 0", "7 1 -1.5 2" }, saved);
         }
         finally
         {

@@ -14,7 +14,8 @@ public static class Host
     {
         Engine.Reset();
         if (!keepSettings) PlayerPrefs.DeleteAll();
-        var language = Loc.DefaultLanguage;
+        // Read first, so that the language is cached and the value set here stays.
+        _ = Loc.DefaultLanguage;
         Loc.DefaultLanguage = SystemLanguage.Russian;
         Config.isKicked = Config.isMotion = Config.isResetFouls = false;
         return SceneRoot();

@@ -83,7 +83,6 @@ public class LoginTests
         var login = Start(TestServer.Port);
         var id = Guid.NewGuid().ToString("N");
         SA_Singleton<SPFacebook>.Instance.account = new FB_UserInfo { Id = id, FirstName = "Ann", PictureUrl = PngFile(200, 100) };
-        SA_Singleton<SPFacebook>.Instance.IsLoggedIn = true;
         ClickProvider(login, "Facebook");
         Run(login, () => SceneManager.loadedScene != null);
         Assert.Equal("fbID_" + id, PlayerPrefs.GetString("Login"));
@@ -95,7 +94,6 @@ public class LoginTests
 
         login = Start(TestServer.Port, keepSettings: true);
         SA_Singleton<SPFacebook>.Instance.account = new FB_UserInfo { Id = id, FirstName = "Ann" };
-        SA_Singleton<SPFacebook>.Instance.IsLoggedIn = true;
         Run(login, () => SceneManager.loadedScene != null);
         Assert.Equal("Facebook", PlayerPrefs.GetString("ProviderID"));
     }

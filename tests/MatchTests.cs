@@ -302,6 +302,11 @@ public class MatchTests
         Assert.True(Session.isEndGame);
         Engine.Run(1.1f);
         Assert.Contains("money", scene.end.Coins1.triggers);
+
+        // On one device one request starts the rematch.
+        Host.Click(scene.end.revanch.transform.position);
+        Assert.False(scene.end.content.activeSelf);
+        Assert.False(Session.isEndGame);
     }
 
     [Fact]
@@ -329,5 +334,6 @@ public class MatchTests
         Assert.Equal("Вы проиграли! :(", scene.end.winText.text);
         Assert.Equal((900, 4, 1), (Stats.coins, Stats.energy, Stats.countGames));
         Assert.True(leave.DestroyWin == null);
+        Assert.False(scene.end.revanch.gameObject.activeSelf);
     }
 }

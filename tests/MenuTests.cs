@@ -70,26 +70,23 @@ public class MenuTests
         Assert.Null(Timer.Instance.GetTimer("Energy_2"));
 
         // Kept in Prefs, so the timers go on after a restart.
-        EnergyTab.timeToNextTimer = 1;
+        EnergyTab.timeToNextTimer = 4000;
         Timer.Instance.AddTimer("Energy_0", 0);
         tab = Energy(Host.NewScene(keepSettings: true));
         Assert.Equal(4, Stats.energy);
         Assert.NotNull(Timer.Instance.GetTimer("Energy_1"));
 
+        // A new timer in the free slot 0 ends after Energy_1, which is shown; past an hour as hh:mm:ss.
+        Stats.energy -= 1;
+        Engine.Run(1.1f);
+        Assert.Equal("59:59", tab.time.text);
+        Timer.Instance.RemoveTimer("Energy_1");
+        Engine.Run(1.1f);
+        Assert.StartsWith("02:06:3", tab.time.text);
+
         Stats.energy = 7;
         Engine.Run(1.1f);
         Assert.Equal("7", tab.energyText.text);
-        EnergyTab.timeToNextTimer = 1800;
-    }
-
-    [Fact]
-    public void EnergyCountdownShowsHoursPastAnHour()
-    {
-        EnergyTab.timeToNextTimer = 4000;
-        var tab = Energy(Host.NewScene());
-        Stats.energy = 4;
-        Engine.Run(1.1f);
-        Assert.Equal("01:06:39", tab.time.text);
         EnergyTab.timeToNextTimer = 1800;
     }
 

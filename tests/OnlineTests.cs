@@ -191,6 +191,7 @@ public class OnlineTests
             peer.Send(null, Peer.Cmd("Revanch"));
             Peer.Live(() => scene.end.revanchMessage.triggers.Contains("show"), 4);
             Host.Click(scene.end.revanch.transform.position);
+            Assert.False(scene.end.revanch.isPushed);
             Assert.Equal(0, scene.game.Score1);
             Assert.False(Session.isEndGame);
             Assert.False(scene.end.content.activeSelf);
