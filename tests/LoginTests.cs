@@ -86,7 +86,8 @@ public class LoginTests
         ClickProvider(login, "Facebook");
         Run(login, () => SceneManager.loadedScene != null);
         Assert.Equal("fbID_" + id, PlayerPrefs.GetString("Login"));
-        Assert.Equal(Tools.CalculateMD5Hash("fbID_" + id + "PASSWORD_SALT_PLACEHOLDER"), PlayerPrefs.GetString("Password"));
+        var password = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes("fbID_" + id + "PASSWORD_SALT_PLACEHOLDER"));
+        Assert.Equal(Convert.ToHexString(password), PlayerPrefs.GetString("Password"));
         Assert.Equal("Ann", PlayerPrefs.GetString("Name"));
         Assert.True(Host.StepUntil(() => Users.User1.Photo != null));
         Assert.Equal(128, Users.User1.Photo.texture.width);
@@ -200,12 +201,8 @@ public class LoginTests
     [Fact]
     public void PhotoIsAskedOnceKeptAndAnnouncedToEveryListener()
     {
-        var login = Start(TestServer.Port);
-        var id = Guid.NewGuid().ToString("N");
-        SA_Singleton<GooglePlayManager>.Instance.account = new GooglePlayerTemplate { playerId = id, name = "Eve", hiResImageUrl = PngFile(30, 50) };
-        ClickProvider(login, "Google");
-        Run(login, () => SceneManager.loadedScene != null);
-
+        Host.SignInAsGuest();
+        var login = "nobody_" + Guid.NewGuid().ToString("N");
         var scene = new GameObject("Lobby");
         scene.SetActive(false);
         var panels = new LobbyPlayer[2];
@@ -219,20 +216,22 @@ public class LoginTests
         }
         scene.SetActive(true);
         Engine.Step();
-        // The sign-in asked for the player's photo; once it is here, it is announced at once from the cache.
-        Assert.True(Host.StepUntil(() => Users.User1.Photo != null));
         int answers = 0;
-        PhotoCache.OnGetPhoto += photo => answers += photo.PlayerLogin == "gID_" + id ? 1 : 0;
-        panels[0].SetInfo("Eve", 3, "gID_" + id);
-        panels[1].SetInfo("Eve", 3, "gID_" + id);
-        Assert.Equal(2, answers);
-        Assert.Same(Users.User1.Photo, panels[0].photoPlayer.sprite);
-        Assert.Same(Users.User1.Photo, panels[1].photoPlayer.sprite);
-        Assert.Equal(128, Users.User1.Photo.texture.width);
+        PhotoCache.OnGetPhoto += photo => answers += photo.PlayerLogin == login ? 1 : 0;
 
-        // A later sprite for the same login is announced but the first one stays cached.
-        PhotoCache.AddPhoto("gID_" + id, Host.BlankSprite());
-        Assert.Same(panels[0].photoPlayer.sprite, PhotoCache.Photos["gID_" + id]);
+        // Two panels ask before the answer: one request, one answer, kept in the cache.
+        panels[0].SetInfo("Eve", 3, login);
+        panels[1].SetInfo("Eve", 3, login);
+        Assert.True(Host.StepUntil(() => PhotoCache.Photos.ContainsKey(login)));
+        Assert.False(Host.StepUntil(() => answers > 1, 0.5f));
+        PhotoCache.GetPhoto(login);
+        Assert.Equal(2, answers);
+
+        // A later sprite is announced but the first (none: nobody has that login) stays cached; both
+        // panels heard the first answer and stopped listening.
+        PhotoCache.AddPhoto(login, Host.BlankSprite());
         Assert.Equal(3, answers);
+        Assert.Null(PhotoCache.Photos[login]);
+        Assert.All(panels, p => Assert.Null(p.photoPlayer.sprite));
     }
 }

@@ -64,12 +64,6 @@ public class GameServer
         });
     }
 
-    public void Stop()
-    {
-        listener.Stop();
-        lock (sync) foreach (var c in clients.ToList()) c.Stream.Close();
-    }
-
     void Serve(Client client, TcpClient tcp)
     {
         for (SFSObject m; (m = Wire.Read(client.Stream)) != null;)

@@ -33,7 +33,7 @@ public class FB_LoginResult : FB_Result
     public FB_LoginResult(bool succeeded) : base(succeeded) { }
 }
 
-public enum FB_ProfileImageSize { large, normal, small, square }
+public enum FB_ProfileImageSize { large }
 
 public class FB_UserInfo
 {
@@ -82,7 +82,7 @@ public class SPFacebook : SA_Singleton<SPFacebook>
     }
 }
 
-public enum GooglePlayConnectionCodes { SUCCESS, SIGN_IN_REQUIRED, NETWORK_ERROR }
+public enum GooglePlayConnectionCodes { SUCCESS, SIGN_IN_REQUIRED }
 
 public class GooglePlayConnectionResult
 {

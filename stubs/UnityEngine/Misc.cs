@@ -14,7 +14,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; } = 0.02f;
     }
 
     /// <summary>The host sets the mouse through Engine.Mouse; Down and Up last one step.</summary>
@@ -128,15 +127,13 @@ namespace UnityEngine
                     using var client = new HttpClient();
                     return await client.GetByteArrayAsync(uri);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    error = e.Message;
                     return new byte[0];
                 }
             });
         }
 
-        public string error { get; private set; }
         public bool isDone => task.IsCompleted;
         public byte[] bytes => task.Result;
         public string text => System.Text.Encoding.UTF8.GetString(bytes);

@@ -5,18 +5,15 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
+    public enum ForceMode2D { Impulse }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float mass = 1;
         public float drag;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
-        {
-            velocity += force / mass * (mode == ForceMode2D.Impulse ? 1 : Time.deltaTime);
-        }
+        // An impulse on a body of mass 1, the only push the game gives.
+        public void AddForce(Vector2 force, ForceMode2D mode) => velocity += force;
 
         internal void Simulate(float dt)
         {

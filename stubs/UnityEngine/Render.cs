@@ -30,14 +30,12 @@ namespace UnityEngine
     {
         public Texture2D texture;
         public Rect rect;
-        public Vector2 pivot;
-        public float pixelsPerUnit;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            new Sprite { texture = texture, rect = rect, name = texture.name };
     }
 
-    public enum TextureFormat { ARGB32, RGBA32, RGB24 }
+    public enum TextureFormat { ARGB32, RGBA32 }
 
     public class Texture2D : Object
     {
@@ -157,26 +155,9 @@ namespace UnityEngine
         }
     }
 
-    public struct GradientColorKey
-    {
-        public Color color;
-        public float time;
-        public GradientColorKey(Color color, float time) { this.color = color; this.time = time; }
-    }
-
-    /// <summary>Blends between its colour keys; white without keys.</summary>
+    /// <summary>A gradient with no colour keys: white everywhere.</summary>
     public class Gradient
     {
-        public GradientColorKey[] colorKeys = new GradientColorKey[0];
-
-        public Color Evaluate(float t)
-        {
-            var k = colorKeys.OrderBy(c => c.time).ToArray();
-            if (k.Length == 0) return Color.white;
-            if (t <= k[0].time) return k[0].color;
-            for (int i = 1; i < k.Length; i++)
-                if (t <= k[i].time) return Color.Lerp(k[i - 1].color, k[i].color, (t - k[i - 1].time) / (k[i].time - k[i - 1].time));
-            return k[k.Length - 1].color;
-        }
+        public Color Evaluate(float t) => Color.white;
     }
 }
