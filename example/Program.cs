@@ -79,11 +79,10 @@ public static class LoginScreen
             Provider<GuestLogin>(login.mobileProviders, "Guest", 0),
             Provider<FacebookLogin>(login.mobileProviders, "Facebook", 2),
             Provider<GoogleLogin>(login.mobileProviders, "Google", 4),
-            Child(saved, "Guest").AddComponent<GuestLogin>(),
-            Child(saved, "Facebook").AddComponent<FacebookLogin>(),
-            Child(saved, "Google").AddComponent<GoogleLogin>(),
+            Adapter<GuestLogin>(saved, "Guest"),
+            Adapter<FacebookLogin>(saved, "Facebook"),
+            Adapter<GoogleLogin>(saved, "Google"),
         };
-        for (int i = 3; i < 6; i++) login.adapters[i].providerID = login.adapters[i].name;
         login.scene = "Menu";
         // Hidden until LoginSystem shows them.
         login.messageLine.SetActive(false);
@@ -93,13 +92,19 @@ public static class LoginScreen
         return login;
     }
 
+    /// <summary>A provider's button: its adapter, clickable at x.</summary>
     static AdapterLogin Provider<T>(GameObject parent, string providerID, float x) where T : AdapterLogin
     {
-        var go = Child(parent, providerID);
-        go.transform.localPosition = new Vector3(x, -2, 0);
-        go.AddComponent<Button>();
-        go.AddComponent<BoxCollider2D>();
-        var adapter = go.AddComponent<T>();
+        var adapter = Adapter<T>(parent, providerID);
+        adapter.transform.localPosition = new Vector3(x, -2, 0);
+        adapter.gameObject.AddComponent<Button>();
+        adapter.gameObject.AddComponent<BoxCollider2D>();
+        return adapter;
+    }
+
+    static AdapterLogin Adapter<T>(GameObject parent, string providerID) where T : AdapterLogin
+    {
+        var adapter = Child(parent, providerID).AddComponent<T>();
         adapter.providerID = providerID;
         return adapter;
     }
