@@ -175,8 +175,7 @@ public class OnlineTests
             Host.Click(leave.transform.position);
             Assert.Equal("Вы проиграли! :(", scene.end.winText.text);
             Assert.Equal(900, Stats.coins);
-            Peer.Live(() => peer.roomLeft, 3);
-            Assert.Empty(Fox.Instance.smartFox.JoinedRooms);
+            Peer.Live(() => peer.roomLeft && Fox.Instance.smartFox.JoinedRooms.Count == 0, 3);
         }
     }
 
