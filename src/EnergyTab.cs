@@ -42,29 +42,26 @@ public class EnergyTab : MonoBehaviour {
     void Check()
     {
         var timers = Enumerable.Range(0, Stats.maxEnergy).Select(i => Timer.Instance.GetTimer(nameTimer + "_" + i));
-        foreach (var timer in timers.Where(t => t != null).OrderBy(t => t.end))
+        var timer = timers.Where(t => t != null).OrderBy(t => t.end).FirstOrDefault();
+
+        if (timer != null)
         {
-            if (timer != null)
+            var seconds = (int)timer.GetSeconds();
+
+            if (seconds < 60 * 60)
             {
-                var seconds = (int)timer.GetSeconds();
-
-                if (seconds < 60 * 60)
-                {
-                    time.text = TimeSpan.FromSeconds(seconds).Minutes.ToString("00") + ":" + TimeSpan.FromSeconds(seconds).Seconds.ToString("00");
-                }
-                else
-                {
-                    time.text = TimeSpan.FromSeconds(seconds).Hours.ToString("00") + ":" + TimeSpan.FromSeconds(seconds).Minutes.ToString("00") + ":" + TimeSpan.FromSeconds(seconds).Seconds.ToString("00");
-                }
-
-                if (seconds <= 0)
-                {
-                    time.text = string.Empty;
-                }
-
-                break;
+                time.text = TimeSpan.FromSeconds(seconds).Minutes.ToString("00") + ":" + TimeSpan.FromSeconds(seconds).Seconds.ToString("00");
             }
-        } 
+            else
+            {
+                time.text = TimeSpan.FromSeconds(seconds).Hours.ToString("00") + ":" + TimeSpan.FromSeconds(seconds).Minutes.ToString("00") + ":" + TimeSpan.FromSeconds(seconds).Seconds.ToString("00");
+            }
+
+            if (seconds <= 0)
+            {
+                time.text = string.Empty;
+            }
+        }
 
         CheckTimers();
     }
