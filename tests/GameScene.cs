@@ -121,12 +121,7 @@ public class GameScene
         return this;
     }
 
-    public GameObject Obj(string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(root.transform);
-        return go;
-    }
+    public GameObject Obj(string name) => Child(root.transform, name);
 
     public T Add<T>(string name, params System.Type[] others) where T : Component => Host.Add<T>(root, name, others);
 

@@ -152,8 +152,8 @@ public class GameServer
                 break;
             case "SetPrefs":
                 var record = new SFSObject();
-                record.PutUtfString("type", p.GetUtfString("type"));
                 string type = p.GetUtfString("type");
+                record.PutUtfString("type", type);
                 if (type == "int") record.PutInt("value", p.GetInt("value"));
                 else if (type == "float") record.PutFloat("value", p.GetFloat("value"));
                 else record.PutUtfString("value", p.GetUtfString("value"));
