@@ -26,8 +26,7 @@ public class BluePrint : MonoBehaviour
 	public void SetToBluePrintPosition()
 	{
 		isMoveToBluePrintPosition = true;
-		// The move lasts 0.5 s, but Update divides by 1, so the lerp starts at f = 0.5 and only
-		// covers the second half of the path.
+		// The move lasts 0.5 s.
 		timeBluePrintPosition = Time.time + 0.5f;
 
 		oldBluePrintPosition = transform.localPosition;
@@ -98,9 +97,9 @@ public class BluePrint : MonoBehaviour
 	{
 		if (isMoveToBluePrintPosition)
 		{
-			// With 0.5 s left, f = 1 - 0.5 = 0.5; once the end time passes f exceeds 1 and the
+			// With 0.5 s left, f = 1 - 0.5 / 0.5 = 0; once the end time passes f exceeds 1 and the
 			// snap branch runs.
-			float f = 1f - (timeBluePrintPosition - Time.time) / 1f;
+			float f = 1f - (timeBluePrintPosition - Time.time) / 0.5f;
 			if (f <= 1f)
 			{
 				transform.localPosition = Vector3.Lerp(oldBluePrintPosition, BluePrintPosition, f);

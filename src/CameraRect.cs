@@ -9,6 +9,7 @@ public class CameraRect : MonoBehaviour {
     void Awake () {
         if (instance != null) {
             DestroyObject(gameObject);
+            return;
         }
         instance = this;
     }

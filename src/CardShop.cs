@@ -258,7 +258,7 @@ public class CardShop : MonoBehaviour
             {
                 isSelected = false;
                 buttonText.text = Loc.Get("Выбрать");
-                buttonSPR.sprite = SelectedButton;
+                buttonSPR.sprite = SelectButton;
                 button.isDisable = false;
             }
         }
@@ -276,7 +276,7 @@ public class CardShop : MonoBehaviour
             {
                 isSelected = false;
                 buttonText.text = Loc.Get("Выбрать");
-                buttonSPR.sprite = SelectedButton;
+                buttonSPR.sprite = SelectButton;
                 button.isDisable = false;
             }
         }

@@ -24,11 +24,12 @@ public class CheckUpdate : MonoBehaviour
         WWW www = new WWW(url);
         yield return www;
 
-        // An empty response keeps normalVersion true. Only a number greater than version opens the
-        // update window.
+        // An empty or non-numeric response keeps normalVersion true. Only a number greater than
+        // version opens the update window.
         if (www.text != string.Empty)
         {
-            if (int.Parse(www.text) > version)
+            int latest;
+            if (int.TryParse(www.text, out latest) && latest > version)
             {
                 normalVersion = false;
             }

@@ -161,8 +161,7 @@ public class EndLevel : MonoBehaviour
 			Hide();
 			Game.Instance.Revanch();
 		}
-
-		if (isPlayer2 && RevanchCount < 2)
+		else if (isPlayer2)
 		{
 			revanchMessage.SetTrigger("show");
 		}

@@ -82,7 +82,7 @@ public class EnergyTab : MonoBehaviour {
             if (tm != null)
             {
                 countTimers += 1;
-                sumSeconds += (int)tm.GetSeconds();
+                sumSeconds = Math.Max(sumSeconds, (int)tm.GetSeconds());
             }
         }
 

@@ -103,7 +103,7 @@ public class FacebookLogin : AdapterLogin
 		WWW www = new WWW(url);
 		yield return www;
 		isReady = true;
-		if (www.isDone)
+		if (string.IsNullOrEmpty(www.error))
 		{
 			info.photo = new byte[0];
 			if (www.texture.EncodeToPNG().Length > 2)

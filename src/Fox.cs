@@ -126,7 +126,9 @@ public class Fox:MonoBehaviour
 
     public void Disconnect()
     {
-        // Clearing isLogin stops OnConnection from logging in again after a later reconnect.
+        // Clearing isLogin stops OnConnection from logging in again after a later reconnect, and a
+        // reconnect still pending from a lost connection is called off.
+        CancelInvoke("Connect");
         isConnected = false;
         isLogin = false;
         login = string.Empty;
@@ -216,8 +218,8 @@ public class Fox:MonoBehaviour
     void OnErrorLogin(BaseEvent evt)
     {
         SFSObject result = new SFSObject();
-        // The Error field carries the login, not a server message.
-        result.PutUtfString("Error", login);
+        // The Error field carries the server's reason.
+        result.PutUtfString("Error", (string)evt.Params["errorMessage"]);
 
 
         OnActionLogin(result, true);

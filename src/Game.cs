@@ -464,28 +464,22 @@ public class Game : MonoBehaviour
 		dataO.PutUtfString("CMD", "DeselectPlayers");
 		Net.AddSystemData(dataO);
 
-		bool deselect = false;
 		foreach (Player player in players)
 		{
-			// A piece of the waiting side with the puck in its zone gets a switch each time, so
-			// two such pieces switch twice.
+			// Every piece of the waiting side with the puck in its zone gets it; the turn switches
+			// once, after all of them.
 			if (player.type != Session.CurrentPlayer && player.zoneShaiba.IsShaibaInZone())
 			{
 				player.isShaibaInZone = true;
 				player.zoneShaiba.Show();
-				deselect = true;
 				dataO = new SFSObject();
 				dataO.PutUtfString("CMD", "ShaibaInZone");
 				dataO.PutUtfString("ID", player.GetComponent<NetObject>().SendID);
 				Net.AddSystemData(dataO);
-				Session.SwitchPlayer();
 			}
 		}
 
-		if (!deselect)
-		{
-			Session.SwitchPlayer();
-		}
+		Session.SwitchPlayer();
 	}
 
 	public void Goal(bool player1, bool player2)

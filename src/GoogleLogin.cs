@@ -59,6 +59,10 @@ public class GoogleLogin : AdapterLogin
 				OnLogin(info);
 			}
 		}
+		else
+		{
+			OnError();
+		}
 	}
 
 	public IEnumerator LoadPhoto(string url)
@@ -66,7 +70,7 @@ public class GoogleLogin : AdapterLogin
 		WWW www = new WWW(url);
 		yield return www;
 		isReady = true;
-		if (www.isDone)
+		if (string.IsNullOrEmpty(www.error))
 		{
 			info.photo = new byte[0];
 			if (www.texture.EncodeToPNG().Length > 2)

@@ -41,6 +41,7 @@ public static class Loc {
         }
         set {
             DefaultLanguage_ = value;
+            isInitDefLanguage = true;
         } 
     }
 

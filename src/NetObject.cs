@@ -253,7 +253,7 @@ public class NetObject : MonoBehaviour
 		Net.instance.OnObjectMessage -= AddAction;
 	}
 
-	private void OnCollision2D(Collider2D obj)
+	private void OnCollisionEnter2D(Collision2D obj)
 	{
 		Sync();
 	}

@@ -57,9 +57,8 @@ public class OpenGame : MonoBehaviour {
             energyText.text = energy.ToString();
         }
 
-        // Disables the button only when both coins and energy are short; Update applies the
-        // stricter rule from the next frame.
-        if(Stats.coins < bid && Stats.energy < energy)
+        // Disables the button when either coins or energy are short, as Update does.
+        if(Stats.coins < bid || Stats.energy < energy)
         {
             button.isDisable = true;
         }

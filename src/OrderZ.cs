@@ -16,7 +16,7 @@ public class OrderZ : MonoBehaviour {
         // Objects lower on screen get a higher order so they draw in front. isFlip reverses this
         // for an upside-down view. For example, y=200 on a 1080-high screen gives order 880.
         int order = (int)cam.WorldToScreenPoint(transform.position).y;
-        if (isFlip)
+        if (!isFlip)
         {
             order = Screen.height - order;
         }

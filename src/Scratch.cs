@@ -65,7 +65,7 @@ public class Scratch : MonoBehaviour
 		while (longest > 0)
 		{
 			longest--;
-			tex.SetPixel((int)xL, (int)yL, new Color(255, 255, 255, 50));
+			tex.SetPixel((int)xL, (int)yL, new Color32(255, 255, 255, 50));
 			xL += stepX;
 			yL += stepY;
 		}

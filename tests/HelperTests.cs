@@ -53,8 +53,8 @@ public class HelperTests
         renderer.sortingOrder = 1;
         Engine.Step();
         Assert.Equal(7, renderer.sortingOrder);
-        Assert.Equal(324, low.GetComponent<SpriteRenderer>().sortingOrder);
-        Assert.Equal(1080 - 324, flipped.GetComponent<SpriteRenderer>().sortingOrder);
+        Assert.Equal(1080 - 324, low.GetComponent<SpriteRenderer>().sortingOrder);
+        Assert.Equal(324, flipped.GetComponent<SpriteRenderer>().sortingOrder);
 
         scene.transform.rotation = Quaternion.Euler(0, 0, 90);
         Engine.Step();
@@ -73,7 +73,7 @@ public class HelperTests
         scene.SetActive(true);
 
         scratch.SetLine(new Vector2(-2.5f, 0), new Vector2(2.5f, 0));
-        for (int x = 25; x <= 75; x++) Assert.Equal(1, scratch.tex.GetPixel(x, 25).a);
+        for (int x = 25; x <= 75; x++) Assert.Equal(50 / 255f, scratch.tex.GetPixel(x, 25).a, 3);
         Assert.Equal(0, scratch.tex.GetPixel(24, 25).a);
         Assert.Equal(0, scratch.tex.GetPixel(76, 25).a);
         Assert.Equal(0, field.GetPixel(50, 25).a);

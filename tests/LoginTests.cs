@@ -118,6 +118,13 @@ public class LoginTests
         ClickProvider(login, "Google");
         var shown = Run(login, () => login.errorObj.activeInHierarchy);
         Assert.Equal("Authorization error", shown[shown.Count - 1]);
+
+        // Connected before the player is loaded: an error too, not a wait.
+        login = Start(TestServer.Port);
+        Run(login, () => login.mobileProviders.activeSelf);
+        ((GoogleLogin)Array.Find(login.adapters, a => a is GoogleLogin)).Connect(new GooglePlayConnectionResult());
+        shown = Run(login, () => login.errorObj.activeInHierarchy);
+        Assert.Equal("Authorization error", shown[shown.Count - 1]);
     }
 
     [Fact]

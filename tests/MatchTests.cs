@@ -183,6 +183,17 @@ public class MatchTests
         Engine.Mouse(at + new Vector2(-0.5f, 0), false);
         Engine.Step();
         Assert.Equal(110, piece.rig.velocity.x, 2);
+
+        // Player 2's time runs out with the puck in a zone of each side: only Player 1's piece takes it.
+        scene = Match();
+        Engine.Run(10.1f);
+        puck = scene.puck.GetComponent<Collider2D>();
+        scene.pieces1[3].zoneShaiba.SendMessage("OnTriggerStay2D", puck);
+        scene.pieces2[3].zoneShaiba.SendMessage("OnTriggerStay2D", puck);
+        Engine.Run(10.1f);
+        Assert.Equal(Player.eType.Player1, Session.CurrentPlayer);
+        Assert.True(scene.pieces1[3].isShaibaInZone);
+        Assert.False(scene.pieces2[3].isShaibaInZone);
     }
 
     [Fact]

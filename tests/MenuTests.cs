@@ -69,20 +69,25 @@ public class MenuTests
         Assert.Equal(3600, second.GetSeconds(), 0);
         Assert.Null(Timer.Instance.GetTimer("Energy_2"));
 
+        // Spent again: the new point comes one period after the last running one.
+        Stats.energy -= 1;
+        Engine.Run(1.1f);
+        Assert.InRange(Timer.Instance.GetTimer("Energy_2").GetSeconds(), 5398, 5400);
+
         // Kept in Prefs, so the timers go on after a restart.
         EnergyTab.timeToNextTimer = 4000;
         Timer.Instance.AddTimer("Energy_0", 0);
         tab = Energy(Host.NewScene(keepSettings: true));
-        Assert.Equal(4, Stats.energy);
+        Assert.Equal(3, Stats.energy);
         Assert.NotNull(Timer.Instance.GetTimer("Energy_1"));
 
-        // A new timer in the free slot 0 ends after Energy_1, which is shown; past an hour as hh:mm:ss.
+        // A new timer in the free slot 0 ends after Energy_1, which is shown, then Energy_2; past an hour as hh:mm:ss.
         Stats.energy -= 1;
         Engine.Run(1.1f);
         Assert.Equal("59:59", tab.time.text);
         Timer.Instance.RemoveTimer("Energy_1");
         Engine.Run(1.1f);
-        Assert.StartsWith("02:06:3", tab.time.text);
+        Assert.StartsWith("01:29:5", tab.time.text);
 
         Stats.energy = 7;
         Engine.Run(1.1f);
@@ -380,7 +385,7 @@ public class MenuTests
     public void VersionCheckOpensUpdateWindowOrLoadsTheScene()
     {
         var file = Path.GetTempFileName();
-        foreach (var (answer, opens) in new[] { ("5", true), ("4", false), ("", false) })
+        foreach (var (answer, opens) in new[] { ("5", true), ("4", false), ("", false), ("<html>Not Found</html>", false) })
         {
             File.WriteAllText(file, answer);
             var scene = Host.NewScene();

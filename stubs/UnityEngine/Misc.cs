@@ -127,14 +127,17 @@ namespace UnityEngine
                     using var client = new HttpClient();
                     return await client.GetByteArrayAsync(uri);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    error = e.Message;
                     return new byte[0];
                 }
             });
         }
 
         public bool isDone => task.IsCompleted;
+        /// <summary>Why the download failed; null when it did not.</summary>
+        public string error { get; private set; }
         public byte[] bytes => task.Result;
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
 
