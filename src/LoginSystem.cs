@@ -32,8 +32,7 @@ public class LoginSystem : MonoBehaviour
 
 	private void Start()
 	{
-		AdapterLogin[] array = adapters;
-		foreach (AdapterLogin adapterLogin in array)
+		foreach (AdapterLogin adapterLogin in adapters)
 		{
 			adapterLogin.OnRegistered += Resitration;
 			adapterLogin.OnLogin += Login;
@@ -91,11 +90,10 @@ public class LoginSystem : MonoBehaviour
 		if (succes)
 		{
 			SetMessage(Loc.Get("Подключились к серверу"), error: false);
-			if (!(Prefs.GetString("ProviderID") == string.Empty))
+			if (Prefs.GetString("ProviderID") != string.Empty)
 			{
 				providerID = Prefs.GetString("ProviderID");
-				AdapterLogin[] array = adapters;
-				foreach (AdapterLogin adapterLogin in array)
+				foreach (AdapterLogin adapterLogin in adapters)
 				{
 					if (adapterLogin.providerID == providerID)
 					{
@@ -120,15 +118,15 @@ public class LoginSystem : MonoBehaviour
 	{
 		if (!error)
 		{
-			string utfString = sfs.GetUtfString("Password");
-			string utfString2 = sfs.GetUtfString("Login");
-			string utfString3 = sfs.GetUtfString("Name");
-			Prefs.SetString("Password", utfString, isLocal: true);
-			Prefs.SetString("Login", utfString2, isLocal: true);
-			Prefs.SetString("Name", utfString3, isLocal: true);
+			string password = sfs.GetUtfString("Password");
+			string login = sfs.GetUtfString("Login");
+			string name = sfs.GetUtfString("Name");
+			Prefs.SetString("Password", password, isLocal: true);
+			Prefs.SetString("Login", login, isLocal: true);
+			Prefs.SetString("Name", name, isLocal: true);
 			Prefs.SetString("ProviderID", providerID, isLocal: true);
-			Users.User1.SetInfo(utfString3, Stats.level, utfString2);
-			SetMessage(Loc.Get("Авторизация пройдена: ") + utfString3, error: false);
+			Users.User1.SetInfo(name, Stats.level, login);
+			SetMessage(Loc.Get("Авторизация пройдена: ") + name, error: false);
 			Fox.Instance.OnGetPref += OnGetPref;
 			isSync = true;
 		}
@@ -161,8 +159,7 @@ public class LoginSystem : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		AdapterLogin[] array = adapters;
-		foreach (AdapterLogin adapterLogin in array)
+		foreach (AdapterLogin adapterLogin in adapters)
 		{
 			adapterLogin.OnRegistered -= Resitration;
 			adapterLogin.OnLogin -= Login;

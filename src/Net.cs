@@ -49,8 +49,7 @@ public class Net : MonoBehaviour
 		StringReader textReader = new StringReader(data);
 		XmlReaderSettings xmlReaderSettings = new XmlReaderSettings();
 		xmlReaderSettings.XmlResolver = null;
-		List<ActionData> list = new List<ActionData>();
-		list = (xmlSerializer.Deserialize(XmlReader.Create(textReader, xmlReaderSettings)) as List<ActionData>);
+		List<ActionData> list = xmlSerializer.Deserialize(XmlReader.Create(textReader, xmlReaderSettings)) as List<ActionData>;
 		foreach (ActionData item in list)
 		{
 			long time = nullTime + item.time - snulltime + (long)(buffer * 1000f);
@@ -88,27 +87,27 @@ public class Net : MonoBehaviour
 	{
 		if (instance != null && instance.isInit)
 		{
-			ActionData actionData = new ActionData();
-			actionData.time = Tools.GetMilliSeconds();
-			actionData.data = package.ToJson();
-			actionData.id = id;
-			lock (Net.actionData)
+			ActionData item = new ActionData();
+			item.time = Tools.GetMilliSeconds();
+			item.data = package.ToJson();
+			item.id = id;
+			lock (actionData)
 			{
-				Net.actionData.Add(actionData);
+				actionData.Add(item);
 			}
 		}
 	}
 
 	public static void AddSystemData(SFSObject package)
 	{
-		ActionData actionData = new ActionData();
-		actionData.time = Tools.GetMilliSeconds();
-		actionData.isSystem = true;
-		actionData.data = package.ToJson();
-		actionData.id = string.Empty;
-		lock (Net.actionData)
+		ActionData item = new ActionData();
+		item.time = Tools.GetMilliSeconds();
+		item.isSystem = true;
+		item.data = package.ToJson();
+		item.id = string.Empty;
+		lock (actionData)
 		{
-			Net.actionData.Add(actionData);
+			actionData.Add(item);
 		}
 	}
 

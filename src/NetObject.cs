@@ -84,34 +84,34 @@ public class NetObject : MonoBehaviour
 		{
 			return;
 		}
-		SFSObject sFSObject = new SFSObject();
-		sFSObject.PutUtfString("CMD", "UpdateTransform");
-		sFSObject.PutBool("isRigidbody", isRigidbody);
+		SFSObject data = new SFSObject();
+		data.PutUtfString("CMD", "UpdateTransform");
+		data.PutBool("isRigidbody", isRigidbody);
 		if (isRigidbody)
 		{
-			sFSObject.PutFloat("Vel_X", rig.velocity.x);
-			sFSObject.PutFloat("Vel_Y", rig.velocity.y);
+			data.PutFloat("Vel_X", rig.velocity.x);
+			data.PutFloat("Vel_Y", rig.velocity.y);
 		}
-		sFSObject.PutFloat("Pos_X", obj.transform.localPosition.x);
-		sFSObject.PutFloat("Pos_Y", obj.transform.localPosition.y);
-		sFSObject.PutBool("isRotate", isRotate);
+		data.PutFloat("Pos_X", obj.transform.localPosition.x);
+		data.PutFloat("Pos_Y", obj.transform.localPosition.y);
+		data.PutBool("isRotate", isRotate);
 		if (isRotate)
 		{
-			sFSObject.PutFloat("Rot_Z", obj.transform.rotation.eulerAngles.z);
+			data.PutFloat("Rot_Z", obj.transform.rotation.eulerAngles.z);
 		}
-		sFSObject.PutBool("isScaleLerp", isScaleLerp);
+		data.PutBool("isScaleLerp", isScaleLerp);
 		if (isScaleLerp)
 		{
-			sFSObject.PutFloat("Scale_X", obj.transform.localScale.x);
-			sFSObject.PutFloat("Scale_Y", obj.transform.localScale.y);
-			sFSObject.PutFloat("Scale_Z", obj.transform.localScale.z);
+			data.PutFloat("Scale_X", obj.transform.localScale.x);
+			data.PutFloat("Scale_Y", obj.transform.localScale.y);
+			data.PutFloat("Scale_Z", obj.transform.localScale.z);
 		}
-		sFSObject.PutBool("isWake", isWake);
+		data.PutBool("isWake", isWake);
 		if (isWake)
 		{
-			sFSObject.PutBool("isWakeObj", wakeObj.gameObject.activeSelf);
+			data.PutBool("isWakeObj", wakeObj.gameObject.activeSelf);
 		}
-		Net.AddData(SendID, sFSObject);
+		Net.AddData(SendID, data);
 	}
 
 	public void Process()
@@ -124,20 +124,18 @@ public class NetObject : MonoBehaviour
 				{
 					continue;
 				}
-				string utfString = action.package.GetUtfString("CMD");
-				if (!(utfString == "UpdateTransform"))
+				string cmd = action.package.GetUtfString("CMD");
+				if (cmd != "UpdateTransform")
 				{
-					if (utfString == "Force")
+					if (cmd == "Force")
 					{
-						float @float = action.package.GetFloat("x");
-						float float2 = action.package.GetFloat("y");
 						Config.isKicked = true;
-						Vector2 vector = new Vector2(@float, float2);
+						Vector2 force = new Vector2(action.package.GetFloat("x"), action.package.GetFloat("y"));
 						if (isInvertTransform)
 						{
-							vector *= -1f;
+							force *= -1f;
 						}
-						rig.AddForce(vector, ForceMode2D.Impulse);
+						rig.AddForce(force, ForceMode2D.Impulse);
 						foreach (Player player in Game.Instance.players)
 						{
 							player.Deselect();
@@ -151,9 +149,7 @@ public class NetObject : MonoBehaviour
 				{
 					if (action.package.GetBool("isRigidbody"))
 					{
-						float float3 = action.package.GetFloat("Vel_X");
-						float float4 = action.package.GetFloat("Vel_Y");
-						Vector2 velocity = new Vector2(float3, float4);
+						Vector2 velocity = new Vector2(action.package.GetFloat("Vel_X"), action.package.GetFloat("Vel_Y"));
 						if (isInvertTransform)
 						{
 							velocity *= -1f;
@@ -164,9 +160,7 @@ public class NetObject : MonoBehaviour
 					{
 						if (!isPosLerp)
 						{
-							float float5 = action.package.GetFloat("Pos_X");
-							float float6 = action.package.GetFloat("Pos_Y");
-							Vector3 localPosition = new Vector3(float5, float6, obj.transform.position.z);
+							Vector3 localPosition = new Vector3(action.package.GetFloat("Pos_X"), action.package.GetFloat("Pos_Y"), obj.transform.position.z);
 							if (isInvertTransform)
 							{
 								localPosition *= -1f;
@@ -175,23 +169,21 @@ public class NetObject : MonoBehaviour
 						}
 						else
 						{
-							float float7 = action.package.GetFloat("Pos_X");
-							float float8 = action.package.GetFloat("Pos_Y");
-							Vector3 vector2 = new Vector3(float7, float8, obj.transform.position.z);
+							Vector3 position = new Vector3(action.package.GetFloat("Pos_X"), action.package.GetFloat("Pos_Y"), obj.transform.position.z);
 							if (isInvertTransform)
 							{
-								vector2 *= -1f;
+								position *= -1f;
 							}
 							lerpPosOld = obj.transform.localPosition;
-							lerpPosNew = vector2;
-							lerpPosTimeNew = Time.time + 1f / (float)sentRate;
+							lerpPosNew = position;
+							lerpPosTimeNew = Time.time + 1f / sentRate;
 						}
 					}
 					if (action.package.GetBool("isRotate"))
 					{
 						lerpRotQuartOld = obj.transform.rotation;
 						lerpRotQuartNew = Quaternion.Euler(0f, 0f, action.package.GetFloat("Rot_Z"));
-						lerpRotTimeNew = Time.time + 1f / (float)sentRate;
+						lerpRotTimeNew = Time.time + 1f / sentRate;
 						if (isInvertTransform)
 						{
 							lerpRotQuartNew = Quaternion.Euler(0f, 0f, action.package.GetFloat("Rot_Z") + 180f);
@@ -199,17 +191,13 @@ public class NetObject : MonoBehaviour
 					}
 					if (action.package.GetBool("isScaleLerp"))
 					{
-						float float9 = action.package.GetFloat("Scale_X");
-						float float10 = action.package.GetFloat("Scale_Y");
-						float float11 = action.package.GetFloat("Scale_Z");
 						lerpScaleOld = obj.transform.localScale;
-						lerpScaleNew = new Vector3(float9, float10, float11);
-						lerpScaleTimeNew = Time.time + 1f / (float)sentRate;
+						lerpScaleNew = new Vector3(action.package.GetFloat("Scale_X"), action.package.GetFloat("Scale_Y"), action.package.GetFloat("Scale_Z"));
+						lerpScaleTimeNew = Time.time + 1f / sentRate;
 					}
 					if (action.package.GetBool("isWake"))
 					{
-						bool @bool = action.package.GetBool("isWakeObj");
-						wakeObj.SetActive(@bool);
+						wakeObj.SetActive(action.package.GetBool("isWakeObj"));
 					}
 				}
 				action.isDelete = true;
@@ -239,7 +227,7 @@ public class NetObject : MonoBehaviour
 		{
 			rig = obj.GetComponent<Rigidbody2D>();
 		}
-		float time = 1f / (float)sentRate;
+		float time = 1f / sentRate;
 		InvokeRepeating("Sync", time, time);
 	}
 
@@ -267,10 +255,10 @@ public class NetObject : MonoBehaviour
 		}
 		if (isRotate)
 		{
-			float num = 1f - (lerpRotTimeNew - Time.time) / (1f / (float)sentRate);
+			float rotT = 1f - (lerpRotTimeNew - Time.time) / (1f / sentRate);
 			if (lerpRotQuartNew.z != 0f)
 			{
-				Quaternion quaternion = Quaternion.Lerp(lerpRotQuartOld, lerpRotQuartNew, num);
+				Quaternion quaternion = Quaternion.Lerp(lerpRotQuartOld, lerpRotQuartNew, rotT);
 				if (!float.IsNaN(quaternion.x) && !float.IsNaN(quaternion.y) && !float.IsNaN(quaternion.z) && !float.IsNaN(quaternion.w))
 				{
 					obj.transform.rotation = quaternion;
@@ -279,18 +267,17 @@ public class NetObject : MonoBehaviour
 		}
 		if (isPosLerp)
 		{
-			float num2 = 1f - (lerpPosTimeNew - Time.time) / (1f / (float)sentRate);
-			if (num2 >= 0f && num2 <= 1f)
+			float posT = 1f - (lerpPosTimeNew - Time.time) / (1f / sentRate);
+			if (posT >= 0f && posT <= 1f)
 			{
-				Vector2 vector = Vector2.Lerp(lerpPosOld, lerpPosNew, num2);
-				obj.transform.localPosition = new Vector3(vector.x, vector.y, obj.transform.localPosition.z);
+				Vector2 position = Vector2.Lerp(lerpPosOld, lerpPosNew, posT);
+				obj.transform.localPosition = new Vector3(position.x, position.y, obj.transform.localPosition.z);
 			}
 		}
 		if (isScaleLerp)
 		{
-			float t = 1f - (lerpScaleTimeNew - Time.time) / (1f / (float)sentRate);
-			Vector3 vector2 = Vector3.Lerp(lerpScaleOld, lerpScaleNew, t);
-			obj.transform.localScale = new Vector3(vector2.x, vector2.y, vector2.z);
+			float t = 1f - (lerpScaleTimeNew - Time.time) / (1f / sentRate);
+			obj.transform.localScale = Vector3.Lerp(lerpScaleOld, lerpScaleNew, t);
 		}
 	}
 }
