@@ -29,7 +29,7 @@ public class CameraRect : MonoBehaviour {
     /// 4:3 (about 1.333) keeps 75% of the height, centred with 12.5% bars.
     /// </summary>
     void SetRect() {
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
 
         cam.rect = new Rect(0, 0, 1, 1);
 

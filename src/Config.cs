@@ -86,15 +86,15 @@ public static class Config
 	/// </summary>
 	public static bool GetActiveLayer(int numLayer)
 	{
-		bool b = true;
+		bool isActive = true;
 		foreach (int layer in layerMouse)
 		{
 			if (layer > numLayer)
 			{
-				b =  false;
+				isActive = false;
 			}
 		}
 
-		return b;
+		return isActive;
 	}
 }

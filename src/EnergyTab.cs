@@ -72,7 +72,7 @@ public class EnergyTab : MonoBehaviour {
     public static int CheckTimers()
     {
         int countTimers = 0;
-        int sumSeconds = 0;
+        int lastSeconds = 0;
         
         // Считаем кол-во таймеров
         for(int i = 0; i < Stats.maxEnergy; i++)
@@ -82,7 +82,7 @@ public class EnergyTab : MonoBehaviour {
             if (tm != null)
             {
                 countTimers += 1;
-                sumSeconds = Math.Max(sumSeconds, (int)tm.GetSeconds());
+                lastSeconds = Math.Max(lastSeconds, (int)tm.GetSeconds());
             }
         }
 
@@ -111,8 +111,8 @@ public class EnergyTab : MonoBehaviour {
             // never regenerates further.
             if(tm == null && Stats.energy < Stats.maxEnergy && (Stats.maxEnergy - Stats.energy) >= (cnt + countTimers))
             {
-                Timer.Instance.AddTimer(nameTimer + "_" + i, sumSeconds + timeToNextTimer);
-                sumSeconds += timeToNextTimer;
+                Timer.Instance.AddTimer(nameTimer + "_" + i, lastSeconds + timeToNextTimer);
+                lastSeconds += timeToNextTimer;
                 cnt++;
             }
         }

@@ -258,10 +258,10 @@ public class Fox:MonoBehaviour
     {
         if (smartFox != null && isConnected && isLogin)
         {
-            SFSObject param2 = new SFSObject();
-            param2.PutFloat("Time", Time.time);
+            SFSObject param = new SFSObject();
+            param.PutFloat("Time", Time.time);
 
-            smartFox.Send(new ExtensionRequest("Ping", param2));
+            smartFox.Send(new ExtensionRequest("Ping", param));
         }
     }
 
@@ -320,13 +320,13 @@ public class Fox:MonoBehaviour
 
     void OnUserExitRoom(BaseEvent evt)
     {
-        User myLogin = (User)evt.Params["user"];
-        print("Exit Room: " + myLogin.Name);
+        User user = (User)evt.Params["user"];
+        print("Exit Room: " + user.Name);
         // Another user leaving raises OnLeaveRoomUser. Any exit, including this client's own,
         // makes it leave its rooms.
-        if (myLogin.Name != login)
+        if (user.Name != login)
         {
-            OnLeaveRoomUser(myLogin.Name);
+            OnLeaveRoomUser(user.Name);
         }
 
         LeaveRooms();
@@ -425,12 +425,12 @@ public class Fox:MonoBehaviour
         {
             // This builds the same shape as the new-user login result, with NewUser false, so
             // OnActionLogin receives one format for both paths.
-            ISFSObject result = new SFSObject();
+            SFSObject result = new SFSObject();
             result.PutUtfString("Login", login);
             result.PutUtfString("Password", password);
             result.PutUtfString("Name",param.GetUtfString("Name"));
             result.PutBool("NewUser", false);
-            OnActionLogin(result as SFSObject, false);
+            OnActionLogin(result, false);
         }
 
         if (cmd == "SetPrefs")

@@ -281,7 +281,7 @@ public class Game : MonoBehaviour
 
 	void Update()
 	{
-		bool isStopBodyLK = false;
+		bool isBodyMoving = false;
 
 		foreach (Rigidbody2D rb in rigidBodys)
 		{
@@ -296,14 +296,14 @@ public class Game : MonoBehaviour
 
 			if (Mathf.Abs(rb.velocity.x) > 0f || Mathf.Abs(rb.velocity.y) > 0f)
 			{
-				isStopBodyLK = true;
+				isBodyMoving = true;
 				Config.isMotion = true;
 			}
 		}
 
 		isMotionConfig = Config.isMotion;
 		iskickedConfig = Config.isKicked;
-		isFindVelConfig = isStopBodyLK;
+		isFindVelConfig = isBodyMoving;
 		isPlayerCurrent = Session.CurrentPlayer;
 
 		if (isDebug)
@@ -315,13 +315,13 @@ public class Game : MonoBehaviour
 
 		// A turn is settled once a kick has happened, movement was seen, everything has stopped,
 		// and this client owns the turn.
-		if (Config.isMotion && !isStopBodyLK && Config.isKicked && Session.GetTryMove())
+		if (Config.isMotion && !isBodyMoving && Config.isKicked && Session.GetTryMove())
 		{
 			if (!isGoal)
 			{
 				// Fouls are counted down once per settled turn; isResetFouls blocks a second count
 				// while the frame loop repeats.
-				if (!Config.isResetFouls) //STEP 1 
+				if (!Config.isResetFouls)
 				{
 					Config.isResetFouls = true;
 					foreach (Player player in players)
@@ -370,7 +370,7 @@ public class Game : MonoBehaviour
 
 				switchTurn = teleportPositions.Count > 0 || switchTurn;
 
-				foreach (Player player in players) //STEP 2 
+				foreach (Player player in players)
 				{
 					if (player.inVorota || player.isAnimTeleport)
 					{
@@ -399,7 +399,7 @@ public class Game : MonoBehaviour
 		}
 
 		// The turn switches only when nothing is pending: no goal, teleport, release or parking.
-		if (Config.isMotion && !isStopBodyLK && Config.isKicked && Session.GetTryMove() && !isGoal && !switchTurn)
+		if (Config.isMotion && !isBodyMoving && Config.isKicked && Session.GetTryMove() && !isGoal && !switchTurn)
 		{
 			print("End Turn");
 			SwitchPlayer();
@@ -439,12 +439,12 @@ public class Game : MonoBehaviour
 			SwitchPlayer();
 		}
 
-		if (Config.isKicked && Session.GetTryMove() && !isGoal && !switchTurn && !Config.isMotion && !isStopBodyLK && Time.time > timeTurnToResest)
+		if (Config.isKicked && Session.GetTryMove() && !isGoal && !switchTurn && !Config.isMotion && !isBodyMoving && Time.time > timeTurnToResest)
 		{
 			Config.isKicked = false;
 		}
 
-		if (!Config.isKicked && Session.GetTryMove() && !isGoal && !switchTurn && Config.isMotion && !isStopBodyLK && Time.time > timeTurnToResest)
+		if (!Config.isKicked && Session.GetTryMove() && !isGoal && !switchTurn && Config.isMotion && !isBodyMoving && Time.time > timeTurnToResest)
 		{
 			Config.isMotion = false;
 		}

@@ -99,12 +99,10 @@ public static class Loc {
             case SystemLanguage.Belarusian:
             case SystemLanguage.Russian:
             case SystemLanguage.Ukrainian:
-            s_loc lrus = localization[id];
-            res = lrus.rus_st;
+            res = localization[id].rus_st;
             break;
             case SystemLanguage.English:
-            s_loc leng = localization[id];
-            res = leng.eng_st;
+            res = localization[id].eng_st;
             break;
             default:
             res = localization[id].eng_st;
@@ -129,12 +127,10 @@ public static class Loc {
         switch (language) {
             
             case SystemLanguage.Russian:
-            s_loc lrus = localization[id];
-            res = lrus.rus_st;
+            res = localization[id].rus_st;
             break;
             case SystemLanguage.English:
-            s_loc leng = localization[id];
-            res = leng.eng_st;
+            res = localization[id].eng_st;
             break;
             default:
             res = localization[id].eng_st;

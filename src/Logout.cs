@@ -25,7 +25,7 @@ public class Logout : MonoBehaviour {
             provider.SendMessage("Logout", providerID);
         }
 
-        // The third argument's meaning is not shown here.
+        // Cleared on this device only; no record is queued for the server.
         Prefs.SetString("ProviderID", string.Empty, true);
         
         Fox.Instance.Disconnect();

@@ -39,7 +39,7 @@ public class OpenGame : MonoBehaviour {
         if(prizeText != null)
         {
             // The prize shown is twice the bid.
-            prizeText.text = Loc.Get("Приз: ") + (bid * 2).ToString("# ### ##0").Trim().ToString();
+            prizeText.text = Loc.Get("Приз: ") + (bid * 2).ToString("# ### ##0").Trim();
         }
 
         if(goalsText != null)
@@ -49,7 +49,7 @@ public class OpenGame : MonoBehaviour {
 
         if (entryText != null)
         {
-            entryText.text = bid.ToString("# ### ##0").Trim().ToString();
+            entryText.text = bid.ToString("# ### ##0").Trim();
         }
 
         if(energyText != null)

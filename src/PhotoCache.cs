@@ -28,9 +28,7 @@ public static class PhotoCache
     {
         if (Photos.ContainsKey(login))
         {
-            var sp = Photos[login];
-
-            OnGetPhoto(new Photo(login, sp));
+            OnGetPhoto(new Photo(login, Photos[login]));
         }
     }
 
@@ -45,8 +43,7 @@ public static class PhotoCache
         {
             if (Photos.ContainsKey(login))
             {
-                var sp = Photos[login];
-                OnGetPhoto(new Photo(login, sp));
+                OnGetPhoto(new Photo(login, Photos[login]));
             }
             else if (!Query.Contains(login))
             {

@@ -59,14 +59,14 @@ public class Player : MonoBehaviour {
         {
             aim = Users.User1.Team.GetAddAim();
             Users.User1.timeTurn = 10f + Users.User1.Team.GetAddTime();
-            force = (float)Users.User1.Team.GetAddForce();
+            force = Users.User1.Team.GetAddForce();
             skin.sprite = SkinCache.instance.GetSkin(Users.User1.Team.Name);            
         }
         if(type == eType.Player2)
         {
             aim = Users.User2.Team.GetAddAim();
             Users.User2.timeTurn = 10f + Users.User2.Team.GetAddTime();
-            force = (float)Users.User2.Team.GetAddForce();
+            force = Users.User2.Team.GetAddForce();
 
             // When both teams share a skin, player 2 is moved to the other Star colour, or Star
             // Red for any other team, so the pieces stay distinct. This changes User2's team name
@@ -255,16 +255,16 @@ public class Player : MonoBehaviour {
                     // Impulse = direction * (power/3*110 + team force + 50 for a mega shot) *
                     // curve. For example, full power with force 2 (+20) and no mega shot gives 130
                     // * curve(1).
-                    Vector3 damping = (mouseDirection * (mouseDistance / 3f * 110f + force + addMegaShotForce)) * curveForce.Evaluate(mouseDistance / 3f);
+                    Vector3 impulse = (mouseDirection * (mouseDistance / 3f * 110f + force + addMegaShotForce)) * curveForce.Evaluate(mouseDistance / 3f);
 
                     // Very small impulses are multiplied by 3.5 so a weak flick still moves the
                     // piece.
-                    if (Mathf.Abs(damping.x) <= 0.6f && Mathf.Abs(damping.y) <= 0.6f)
+                    if (Mathf.Abs(impulse.x) <= 0.6f && Mathf.Abs(impulse.y) <= 0.6f)
                     {
-                        damping *= 3.5f;
+                        impulse *= 3.5f;
                     }
 
-                    rig.AddForce(damping, ForceMode2D.Impulse);                    
+                    rig.AddForce(impulse, ForceMode2D.Impulse);                    
 
 
                     activeCircle.SetActive(false);
@@ -281,8 +281,8 @@ public class Player : MonoBehaviour {
 
                     var data = new Sfs2X.Entities.Data.SFSObject();
                     data.PutUtfString("CMD", "Force");
-                    data.PutFloat("x", damping.x);
-                    data.PutFloat("y", damping.y);
+                    data.PutFloat("x", impulse.x);
+                    data.PutFloat("y", impulse.y);
                     // The exact impulse is sent so the other client applies the same force.
                     Net.AddData(GetComponent<NetObject>().SendID, data);
                 }

@@ -67,8 +67,8 @@ public class Scroll : MonoBehaviour {
 
     float OrthographicWidth()
     {
-        float camaraSize = Camera.main.orthographicSize; ;
-        float aspect = (float)Screen.width / (float)Screen.height;
+        float camaraSize = Camera.main.orthographicSize;
+        float aspect = (float)Screen.width / Screen.height;
         float width = camaraSize * aspect;
 
         return width;

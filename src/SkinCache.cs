@@ -21,42 +21,42 @@ public class SkinCache : MonoBehaviour {
     {
         Sprite s = null;
 
-        int num = 0;
+        int index = 0;
         foreach (var item in NamesDef)
         {
             if(name == item)
             {
-                s = SkinsDef[num];
+                s = SkinsDef[index];
                 break;
             }   
-            num++;
+            index++;
         }               
 
         if (s == null)
         {
-            num = 0;
+            index = 0;
             foreach (var item in NamesFlags)
             {
                 if (name == item)
                 {
-                    s = SkinsFlags[num];
+                    s = SkinsFlags[index];
                     break;
                 }
-                num++;
+                index++;
             }
         }
 
         if (s == null)
         {
-            num = 0;
+            index = 0;
             foreach (var item in NamesPremium)
             {
                 if (name == item)
                 {
-                    s = SkinsPremium[num];
+                    s = SkinsPremium[index];
                     break;
                 }
-                num++;
+                index++;
             }
         }
         

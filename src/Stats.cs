@@ -187,7 +187,7 @@ public static class Stats {
     public static float GetFloatLevel()
     {
         // Progress within the current level from 0 to 1, e.g. 120 exp gives (120-110)/70.
-        return (float)GetCurrentExpFromExp(totalExp) / (float)GetLevelExpFromTotalExp(totalExp) * 1f;
+        return (float)GetCurrentExpFromExp(totalExp) / GetLevelExpFromTotalExp(totalExp);
     }
 
     public static void ReloadStats()

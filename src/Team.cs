@@ -32,12 +32,12 @@ public class Team {
 
     public int GetAddTime()
     {
-        return (int)((Time - 1) * 2);
+        return (Time - 1) * 2;
     }
 
     public float GetAddForce()
     {
-        return (float)((Force - 1f) * 20f);
+        return (Force - 1f) * 20f;
     }
 
     public float GetAddAim()

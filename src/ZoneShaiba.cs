@@ -45,9 +45,9 @@ public class ZoneShaiba : MonoBehaviour {
         bool playerIs = false;
         bool shaibaIs = false;
         #region NULL
-        foreach (var temp in colliders)
+        foreach (var collider in colliders)
         {
-            if (temp.tag == "Border" || temp.tag == "Vorota1" || temp.tag == "Vorota2")
+            if (collider.tag == "Border" || collider.tag == "Vorota1" || collider.tag == "Vorota2")
             {
                 borderIs = true;
             }
@@ -55,18 +55,18 @@ public class ZoneShaiba : MonoBehaviour {
 
         if (!borderIs)
         {
-            foreach (var temp in colliders)
+            foreach (var collider in colliders)
             {
-                if (temp.tag == "Player")
+                if (collider.tag == "Player")
                 {
                     // A Player overlapping the zone at 1.4 units or more from its centre does not
                     // block it.
-                    if (Vector2.Distance(transform.position, temp.transform.position) < 1.4f)
+                    if (Vector2.Distance(transform.position, collider.transform.position) < 1.4f)
                     {
                         playerIs = true;
                     }                    
                 }
-                if (temp.tag == "Shaiba")
+                if (collider.tag == "Shaiba")
                 {
                     shaibaIs = true;
                 }
