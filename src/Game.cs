@@ -78,13 +78,13 @@ public class Game : MonoBehaviour
 		float maxY = 2.5f;
 		float minY = -2.5f;
 
-		float maxX = -6.8f;
-		float minX = 6.8f;
+		float minX = -6.8f;
+		float maxX = 6.8f;
 
 		if (left)
 		{
 			// The loop steps by radius / 2, so a radius of 0 or less never ends.
-			for (float x = maxX; x <= minX; x += radius / 2f)
+			for (float x = minX; x <= maxX; x += radius / 2f)
 			{
 				for (float y = minY; y <= maxY; y += radius / 2f)
 				{
@@ -128,7 +128,7 @@ public class Game : MonoBehaviour
 
 		if (right)
 		{
-			for (float x = minX; x >= maxX; x -= radius / 2f)
+			for (float x = maxX; x >= minX; x -= radius / 2f)
 			{
 				for (float y = minY; y <= maxY; y += radius / 2f)
 				{

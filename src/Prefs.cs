@@ -24,8 +24,7 @@ public class Prefs : MonoBehaviour
 
             if (Instance_ == null)
             {
-                Prefs instance = new GameObject("Prefs").AddComponent<Prefs>();
-                Instance_ = instance.GetComponent<Prefs>();
+                Instance_ = new GameObject("Prefs").AddComponent<Prefs>().GetComponent<Prefs>();
             }
             return Instance_;
         }
