@@ -34,9 +34,9 @@ public class FacebookLogin : AdapterLogin
 		}
 	}
 
-	private void SPFacebook_OnUserDataRequestCompleteAction(FB_Result obj)
+	private void SPFacebook_OnUserDataRequestCompleteAction(FB_Result result)
 	{
-		if (obj.IsSucceeded)
+		if (result.IsSucceeded)
 		{
 			LoadInfo();
 		}
